@@ -1,0 +1,66 @@
+// Stand-in for Unity's UNET: one process, so a ClientRpc or Command call runs at once and nothing is sent.
+using System;
+using System.Linq;
+
+namespace UnityEngine.Networking;
+public class SyncVarAttribute : Attribute { }
+public class ClientRpcAttribute : Attribute { }
+public class CommandAttribute : Attribute { }
+
+public struct NetworkInstanceId {
+    public uint Value;
+    public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.Value == b.Value;
+    public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.Value != b.Value;
+    public override bool Equals(object obj) => obj is NetworkInstanceId id && id == this;
+    public override int GetHashCode() => (int)Value;
+    public override string ToString() => Value.ToString();
+}
+
+public class NetworkIdentity : Component {
+    static uint lastId;
+    public NetworkInstanceId netId = new NetworkInstanceId { Value = ++lastId };
+    public bool isLocalPlayer;
+    internal override Component Clone() {
+        NetworkIdentity copy = (NetworkIdentity)base.Clone();
+        copy.netId = new NetworkInstanceId { Value = ++lastId };
+        return copy;
+    }
+}
+
+public class NetworkBehaviour : MonoBehaviour {
+    public bool isServer => NetworkServer.active;
+    public bool isLocalPlayer => GetComponent<NetworkIdentity>().isLocalPlayer;
+    public NetworkInstanceId netId => GetComponent<NetworkIdentity>().netId;
+}
+
+public static class NetworkServer {
+    public static bool active;
+    // the copy is already in this process's scene
+    public static void Spawn(GameObject obj) { }
+    public static void Destroy(GameObject obj) => Object.Destroy(obj);
+}
+
+public static class ClientScene {
+    public static GameObject FindLocalObject(NetworkInstanceId netId) => Engine.objects.FirstOrDefault(o => o.GetComponent<NetworkIdentity>()?.netId == netId);
+}
+
+public class NetworkClient {
+    public bool isConnected = true;
+    public void Disconnect() => isConnected = false;
+}
+
+// StartClient keeps networkAddress and networkPort as the server to join; no socket is opened
+public class NetworkManager : MonoBehaviour {
+    public int networkPort = 7777;
+    public string networkAddress = "localhost";
+    public NetworkClient client;
+    public NetworkClient StartHost() {
+        NetworkServer.active = true;
+        return client = new NetworkClient();
+    }
+    public NetworkClient StartClient() => client = new NetworkClient();
+    public void StopHost() {
+        NetworkServer.active = false;
+        client.Disconnect();
+    }
+}

@@ -52,7 +52,7 @@ public class HUDManager : MonoBehaviour
                     message = "Waiting for host to start next round";
                 }
             } else {
-                if (gameController.enoughPlayers) {
+                if (!gameController.enoughPlayers) {
                     message = "Waiting for more players";
                 } else {
                     if (gameController.timeBeforeAutoStart > 0) {
@@ -111,17 +111,16 @@ public class HUDManager : MonoBehaviour
     }
 
     public void Disconnect() {
-
-    }
-
-    public void Quit() {
-
         NetworkManager manager = GameObject.Find("NetworkManager").GetComponent<NetworkManager>();
         if (gameController.isServer) {
             manager.StopHost();
         } else {
             manager.client.Disconnect();
         }
+    }
+
+    public void Quit() {
+        Disconnect();
         Application.Quit();
     }
 

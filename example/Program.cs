@@ -1,4 +1,4 @@
-// The start: does the engine's part on the stand-in and plays a scripted game through the game's own code
+// The start: does the engine's part and plays a scripted game through the game's own code
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,12 +6,12 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 
-Dictionary<string, string> screen = new Dictionary<string, string>();
-void Show(string what, string value) {
-    if (screen.GetValueOrDefault(what) != value) {
+Dictionary<string, string> screen = new();
+void Show(string what, object value) {
+    if (screen.GetValueOrDefault(what) != value.ToString()) {
         Console.WriteLine($"{Time.time,6:0.00}s  {what}: {value}");
     }
-    screen[what] = value;
+    screen[what] = value.ToString();
 }
 
 MainMenu menu = Scenes.Menu();
@@ -25,7 +25,7 @@ menu.hostScoreLimit.text = "2";
 menu.hostStartEndDelay.text = "3";
 menu.hostAutoStartPlayers.text = "2";
 menu.StartGame();
-Show("Hosting on port", menu.netManager.networkPort.ToString());
+Show("Hosting on port", menu.netManager.networkPort);
 
 // UNET loads the game scene and spawns a player for each connection
 UnityEngine.Object.Destroy(menu.gameObject);
@@ -35,48 +35,38 @@ bot.GetComponent<Movement>().nickname = "Bot";
 Text message = hud.roundStartEnd.transform.GetChild(1).GetComponent<Text>();
 Text hp = GameObject.Find("PlayerStatus").transform.GetChild(2).GetComponent<Text>();
 CameraFollow view = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<CameraFollow>();
-Shooting shooting = me.GetComponent<Shooting>();
+GameController game = GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>();
 
-bool Play(float seconds, Func<bool> until, params object[] pressed) {
-    for (float t = 0; t < seconds; t += 0.02f) {
+void Play(string step, float seconds, Func<bool> until, params object[] pressed) {
+    Console.WriteLine("-- " + step);
+    for (float t = 0; t < seconds && !until(); t += 0.02f) {
         Input.pressed.UnionWith(pressed);
+        if (Input.GetAxis("Vertical") != 0) {
+            me.GetComponent<AnimationEventHandler>().PlayFootStep(); //the walk animation's event
+        }
         Engine.Frame(0.02f);
         Show("HUD", hud.roundStartEnd.activeSelf ? message.text : "(round on)");
         Show("Scoreboard", hud.scoreboard.activeSelf ? string.Join(" | ", hud.players.Where(row => row.activeSelf)
             .Select(row => string.Join(" ", Enumerable.Range(0, 4).Select(i => row.transform.GetChild(4).GetChild(i).GetComponent<Text>().text)))) : "hidden");
         Show("Status", hp.text);
         Show("Camera follows", view.target.GetComponent<Movement>().nickname);
-        Show("Holding", shooting.GetCurWpn().name);
-        Show("Esc menu", hud.escMenu.activeSelf ? "open" : "closed");
-        if (until()) {
-            return true;
-        }
+        Show("Ace holds", me.GetComponent<Shooting>().GetCurWpn().name);
+        Show("Esc menu open", hud.escMenu.activeSelf);
     }
-    return false;
 }
 
-Console.WriteLine("-- two players: the round counts down, the spawner fills");
-Play(5.2f, () => false);
-Console.WriteLine("-- Ace walks to the item spawner");
+Play("the round counts down", 5.2f, () => false);
 Input.axes["Vertical"] = 1;
-Play(3, () => {
-    me.GetComponent<AnimationEventHandler>().PlayFootStep();
-    return shooting.GetCurWpn().name != "Pistol";
-});
+Play("Ace walks to the item spawner", 3, () => me.GetComponent<Shooting>().GetCurWpn().name != "Pistol");
 Input.axes["Vertical"] = 0;
-Show("Footsteps played", me.GetComponent<AudioSource>().played.ToString());
-Console.WriteLine("-- Ace fires at Bot");
-Play(5, () => !bot.GetComponent<Collider>().enabled, "Fire1");
-Show("Bot", "dead, HP " + bot.GetComponent<Health>().curHealth);
-Play(5.2f, () => bot.GetComponent<Collider>().enabled);
-Show("Bot", "respawned at " + bot.transform.position + ", HP " + bot.GetComponent<Health>().curHealth + ", holding " + bot.GetComponent<Shooting>().GetCurWpn().name);
-Console.WriteLine("-- Ace holds Scoreboard, then presses Escape");
-Play(0.1f, () => false, "Scoreboard");
-Play(0.02f, () => false, KeyCode.Escape);
-Console.WriteLine("-- until the round's time runs out");
-GameController game = GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>();
-Play(60, () => game.GetRoundEnded());
-Play(1, () => false);
+Play("Ace fires at Bot", 5, () => !bot.GetComponent<Collider>().enabled, "Fire1");
+Show("Bot's HP", bot.GetComponent<Health>().curHealth);
+Play("Bot respawns", 5.2f, () => bot.GetComponent<Collider>().enabled);
+Show("Bot", "at " + bot.transform.position + ", HP " + bot.GetComponent<Health>().curHealth + ", holds " + bot.GetComponent<Shooting>().GetCurWpn().name);
+Play("Ace holds Scoreboard", 0.1f, () => false, "Scoreboard");
+Play("Ace presses Escape", 0.02f, () => false, KeyCode.Escape);
+Play("until the round's time runs out", 61, () => game.GetRoundEnded());
+Show("Ace's footsteps played", me.GetComponent<AudioSource>().played);
 Console.WriteLine("-- Ace quits from the HUD");
 hud.Quit();
-Show("Server running", NetworkServer.active.ToString());
+Show("Server running", NetworkServer.active);

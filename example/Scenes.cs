@@ -13,35 +13,36 @@ public static class Scenes {
         return o;
     }
 
-    static T Add<T>(string name, Transform parent = null) where T : Component, new() {
-        return Make(name, parent).AddComponent<T>();
-    }
+    static T Add<T>(string name, Transform parent = null) where T : Component, new() => Make(name, parent).AddComponent<T>();
+
+    static InputField Field(Transform parent) => Add<InputField>("InputField", parent);
 
     public static MainMenu Menu() {
         MainMenu menu = Add<MainMenu>("MainMenu");
         Transform t = menu.transform;
         menu.netManager = Add<NetworkManager>("NetworkManager");
-        menu.nickname = Add<InputField>("Nickname", t);
+        menu.nickname = Field(t);
         menu.joinSettings = Make("JoinSettings", t);
         menu.hostSettings = Make("HostSettings", t);
         menu.hostSettings.SetActive(false);
         menu.joinButton = Add<Image>("JoinTab", t).gameObject;
         menu.hostButton = Add<Image>("HostTab", t).gameObject;
         Transform join = menu.joinSettings.transform, host = menu.hostSettings.transform;
-        menu.joinGameIP = Add<InputField>("IP", join);
-        menu.joinGamePort = Add<InputField>("Port", join);
-        menu.hostGamePort = Add<InputField>("Port", host);
+        menu.joinGameIP = Field(join);
+        menu.joinGamePort = Field(join);
+        menu.hostGamePort = Field(host);
         menu.maps = new[] { Add<Toggle>("Map", host) };
-        menu.hostTimeLimit = Add<InputField>("TimeLimit", host);
-        menu.hostScoreLimit = Add<InputField>("ScoreLimit", host);
-        menu.hostStartEndDelay = Add<InputField>("StartEndDelay", host);
-        menu.hostAutoStartPlayers = Add<InputField>("AutoStartPlayers", host);
+        menu.hostTimeLimit = Field(host);
+        menu.hostScoreLimit = Field(host);
+        menu.hostStartEndDelay = Field(host);
+        menu.hostAutoStartPlayers = Field(host);
         menu.buttonOpen = new Sprite { name = "TabOpen" };
         menu.buttonClosed = new Sprite { name = "TabClosed" };
         return menu;
     }
 
-    static GameObject Bullet(GameObject hit, bool isMissile = false, bool isFlamer = false, bool isGrenade = false) {
+    // a weapon prefab and its bullet prefab
+    static GameObject Weapon(string name, GameObject hit, float fireDelay, System.Action<Bullet> kind = null) {
         GameObject o = Make("Bullet");
         o.tag = "Bullet";
         o.layer = 9;
@@ -50,18 +51,17 @@ public static class Scenes {
         Bullet b = o.AddComponent<Bullet>();
         b.bulletHitGeneric = hit;
         b.bulletHitBlood = blood;
-        b.isMissile = isMissile;
-        b.isFlamer = isFlamer;
-        b.isGrenade = isGrenade;
-        return Engine.Prefab(o);
+        kind?.Invoke(b);
+        Weapon w = Make(name).AddComponent<Weapon>();
+        w.bullet = Engine.Prefab(o);
+        w.fireDelay = fireDelay;
+        return Engine.Prefab(w.gameObject);
     }
 
-    static GameObject Weapon(string name, GameObject bullet, float fireDelay) {
-        GameObject o = Make(name);
-        Weapon w = o.AddComponent<Weapon>();
-        w.bullet = bullet;
-        w.fireDelay = fireDelay;
-        return Engine.Prefab(o);
+    static void Trigger(GameObject o) {
+        SphereCollider c = o.AddComponent<SphereCollider>();
+        c.isTrigger = true;
+        c.radius = 1;
     }
 
     public static HUDManager Game() {
@@ -78,16 +78,14 @@ public static class Scenes {
         Engine.Prefab(explosion);
         fire = Make("Fire");
         fire.AddComponent<ParticleSystem>();
-        SphereCollider flames = fire.AddComponent<SphereCollider>();
-        flames.isTrigger = true;
-        flames.radius = 1;
+        Trigger(fire);
         fire.AddComponent<Fire>();
         Engine.Prefab(fire);
-        pistol = Weapon("Pistol", Bullet(bulletHit), 0.5f);
-        rifle = Weapon("Rifle", Bullet(bulletHit), 0.1f);
-        missileLauncher = Weapon("MissileLauncher", Bullet(explosion, isMissile: true), 1);
-        flamer = Weapon("Flamer", Bullet(fire, isFlamer: true), 0.1f);
-        grenadeLauncher = Weapon("GrenadeLauncher", Bullet(explosion, isGrenade: true), 1);
+        pistol = Weapon("Pistol", bulletHit, 0.5f);
+        rifle = Weapon("Rifle", bulletHit, 0.1f);
+        missileLauncher = Weapon("MissileLauncher", explosion, 1, b => b.isMissile = true);
+        flamer = Weapon("Flamer", fire, 0.1f, b => b.isFlamer = true);
+        grenadeLauncher = Weapon("GrenadeLauncher", explosion, 1, b => b.isGrenade = true);
 
         Add<GameController>("GameController").gameObject.tag = "GameController";
 
@@ -97,12 +95,11 @@ public static class Scenes {
         for (int i = 0; i < 4; i++) {
             hud.players[i] = Make("PlayerRow", hud.scoreboard.transform);
             Transform row = hud.players[i].transform;
-            for (int c = 0; c < 4; c++) {
-                Make("Background", row);
+            for (int c = 0; c < 5; c++) {
+                Make(c < 4 ? "Background" : "Stats", row);
             }
-            Transform stats = Make("Stats", row).transform;
-            foreach (string stat in new[] { "Name", "Kills", "Deaths", "KD" }) {
-                Add<Text>(stat, stats);
+            for (int c = 0; c < 4; c++) {
+                Add<Text>("Stat", row.GetChild(4));
             }
         }
         hud.roundStartEnd = Make("RoundStartEnd", hud.transform);
@@ -112,7 +109,6 @@ public static class Scenes {
         hud.escMenu = Make("EscMenu", hud.transform);
         Add<Button>("Disconnect", hud.escMenu.transform);
         Add<Button>("EndRound", hud.escMenu.transform);
-        Add<Button>("Quit", hud.escMenu.transform);
         hud.escMenu.SetActive(false);
         Transform status = Make("PlayerStatus").transform;
         Make("Icon", status);
@@ -128,9 +124,7 @@ public static class Scenes {
 
         ItemSpawner spawner = Make("ItemSpawner", null, 0, 5).AddComponent<ItemSpawner>();
         spawner.gameObject.AddComponent<NetworkIdentity>();
-        SphereCollider pad = spawner.gameObject.AddComponent<SphereCollider>();
-        pad.isTrigger = true;
-        pad.radius = 1;
+        Trigger(spawner.gameObject);
         Make("Glow", spawner.transform);
         spawner.itemSlot = Make("ItemSlot", spawner.transform).transform;
         spawner.spawnableItems = new[] { rifle };

@@ -26,7 +26,6 @@ public class GameController : NetworkBehaviour {
     private Dictionary<NetworkInstanceId, int> kills = new Dictionary<NetworkInstanceId, int>();
     private Dictionary<NetworkInstanceId, int> deaths = new Dictionary<NetworkInstanceId, int>();
 
-    // Use this for initialization
     void Start() {
         timeLimit = PlayerPrefs.GetInt("timeLimit");
         scoreLimit = PlayerPrefs.GetInt("scoreLimit");
@@ -37,7 +36,6 @@ public class GameController : NetworkBehaviour {
         }
     }
 
-    // Update is called once per frame
     void Update() {
         enoughPlayers = GameObject.FindGameObjectsWithTag("Player").Length >= autoStartPlayers;
         if (!isServer) {
@@ -72,7 +70,6 @@ public class GameController : NetworkBehaviour {
         return roundEnded;
     }
 
-    //a row a player: nickname, kills, deaths
     public string[,] GetPlayerScores() {
         GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
         string[,] scores = new string[players.Length, 3];

@@ -10,7 +10,6 @@ public class Movement : NetworkBehaviour {
     public string nickname;
     private bool respawning;
 
-    // Use this for initialization
     void Start() {
         if (isLocalPlayer) {
             nickname = PlayerPrefs.GetString("nickname");
@@ -18,7 +17,6 @@ public class Movement : NetworkBehaviour {
         }
     }
 
-    // Update is called once per frame
     void Update() {
         nametag.text = nickname;
         if (!isLocalPlayer || respawning) {

@@ -6,12 +6,10 @@ public class Shooting : NetworkBehaviour {
     public Weapon currentWeapon;
     private float curFireDelay;
 
-    // Use this for initialization
     void Start() {
         CallCmdPickUpPistol(null);
     }
 
-    // Update is called once per frame
     void Update() {
         if (curFireDelay > 0) {
             curFireDelay -= Time.deltaTime;

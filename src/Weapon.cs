@@ -10,7 +10,6 @@ public class Weapon : NetworkBehaviour {
     [SyncVar]
     private bool spawnedItem;
 
-    // Use this for initialization
     void Start() {
         //a weapon spawned by an ItemSpawner puts itself into that spawner's slot
         if (spawnedItem) {

@@ -7,24 +7,14 @@ public class SyncVarAttribute : Attribute { }
 public class ClientRpcAttribute : Attribute { }
 public class CommandAttribute : Attribute { }
 
-public struct NetworkInstanceId {
-    public uint Value;
-    public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.Value == b.Value;
-    public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.Value != b.Value;
-    public override bool Equals(object obj) => obj is NetworkInstanceId id && id == this;
-    public override int GetHashCode() => (int)Value;
+public record struct NetworkInstanceId(uint Value) {
     public override string ToString() => Value.ToString();
 }
 
 public class NetworkIdentity : Component {
     static uint lastId;
-    public NetworkInstanceId netId = new NetworkInstanceId { Value = ++lastId };
+    public NetworkInstanceId netId = new NetworkInstanceId(++lastId);
     public bool isLocalPlayer;
-    internal override Component Clone() {
-        NetworkIdentity copy = (NetworkIdentity)base.Clone();
-        copy.netId = new NetworkInstanceId { Value = ++lastId };
-        return copy;
-    }
 }
 
 public class NetworkBehaviour : MonoBehaviour {
@@ -54,11 +44,11 @@ public class NetworkManager : MonoBehaviour {
     public int networkPort = 7777;
     public string networkAddress = "localhost";
     public NetworkClient client;
-    public NetworkClient StartHost() {
+    public void StartHost() {
         NetworkServer.active = true;
-        return client = new NetworkClient();
+        client = new NetworkClient();
     }
-    public NetworkClient StartClient() => client = new NetworkClient();
+    public void StartClient() => client = new NetworkClient();
     public void StopHost() {
         NetworkServer.active = false;
         client.Disconnect();

@@ -8,7 +8,6 @@ using System.Reflection;
 namespace UnityEngine;
 public class Object {
     public virtual string name { get; set; }
-    public override string ToString() => name;
     public static T Instantiate<T>(T original) where T : Object => (T)(Object)((GameObject)(Object)original).Copy(null);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
         T copy = Instantiate(original);
@@ -23,7 +22,7 @@ public class Object {
 }
 
 public class GameObject : Object {
-    internal List<Component> components = new List<Component>();
+    internal List<Component> components = new();
     public string tag = "Untagged";
     public int layer;
     public bool activeSelf { get; private set; } = true;
@@ -50,12 +49,7 @@ public class GameObject : Object {
         GameObject copy = new GameObject(name) { tag = tag, layer = layer, activeSelf = activeSelf };
         copy.transform.parent = parent;
         copy.transform.localPosition = transform.localPosition;
-        copy.transform.rotation = transform.rotation;
-        foreach (Component c in components.Skip(1)) {
-            Component k = c.Clone();
-            k.gameObject = copy;
-            copy.components.Add(k);
-        }
+        foreach (Component c in components.Skip(1)) copy.components.Add(c.Clone(copy));
         foreach (Transform child in transform.children) child.gameObject.Copy(copy.transform);
         return copy;
     }
@@ -68,11 +62,10 @@ public class Component : Object {
     public string tag => gameObject.tag;
     public override string name { get => gameObject.name; set => gameObject.name = value; }
     public bool enabled = true;
-    internal bool started;
     public T GetComponent<T>() => gameObject.GetComponent<T>();
-    internal virtual Component Clone() {
+    internal Component Clone(GameObject owner) {
         Component c = (Component)MemberwiseClone();
-        c.started = false;
+        c.gameObject = owner;
         return c;
     }
 }
@@ -80,7 +73,7 @@ public class MonoBehaviour : Component { }
 
 // A rotation is kept as the direction it faces; a child keeps its offset from its parent
 public class Transform : Component {
-    internal List<Transform> children = new List<Transform>();
+    internal List<Transform> children = new();
     Transform parentTransform;
     public Vector3 localPosition;
     public Quaternion rotation = Quaternion.identity;
@@ -92,11 +85,9 @@ public class Transform : Component {
     public Transform parent {
         get => parentTransform;
         set {
-            Vector3 p = position;
             parentTransform?.children.Remove(this);
             parentTransform = value;
             value?.children.Add(this);
-            position = p;
         }
     }
     public int childCount => children.Count;
@@ -123,7 +114,6 @@ public struct Vector3 {
     public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
     public static Vector3 zero => new Vector3(0, 0, 0);
     public static Vector3 up => new Vector3(0, 1, 0);
-    public static Vector3 forward => new Vector3(0, 0, 1);
     public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
     public Vector3 normalized => magnitude > 0 ? this * (1 / magnitude) : zero;
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -135,20 +125,17 @@ public struct Vector3 {
 
 public struct Quaternion {
     internal Vector3 forward;
-    public static Quaternion identity => LookRotation(Vector3.forward);
+    public static Quaternion identity => LookRotation(new Vector3(0, 0, 1));
     public static Quaternion LookRotation(Vector3 forward) => new Quaternion { forward = forward.normalized };
 }
 
-public struct Color {
-    public float r, g, b;
-    public static Color green => new Color { g = 1 };
-}
+public struct Color { public static Color green; }
 public enum KeyCode { Escape }
 
 public static class Time { public static float deltaTime, time; }
 public static class Mathf { public static float Ceil(float f) => MathF.Ceiling(f); }
 public static class Random {
-    static System.Random random = new System.Random();
+    static System.Random random = new();
     public static int Range(int min, int max) => random.Next(min, max);
     public static float Range(float min, float max) => min + value * (max - min);
     public static float value => (float)random.NextDouble();
@@ -160,8 +147,8 @@ public static class Debug {
 
 // The driver presses keys and buttons for one frame and sets the axes
 public static class Input {
-    public static HashSet<object> pressed = new HashSet<object>();
-    public static Dictionary<string, float> axes = new Dictionary<string, float>();
+    public static HashSet<object> pressed = new();
+    public static Dictionary<string, float> axes = new();
     public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
     public static bool GetButton(string buttonName) => pressed.Contains(buttonName);
     public static float GetAxis(string axisName) => axes.GetValueOrDefault(axisName);
@@ -174,18 +161,18 @@ public static class Application {
     }
 }
 
-// Kept in PlayerPrefs.txt in the working folder, a line a key: key=type letter and value
+// Kept in PlayerPrefs.txt in the working folder, a line a key
 public static class PlayerPrefs {
     const string file = "PlayerPrefs.txt";
     static Dictionary<string, string> prefs;
-    static Dictionary<string, string> all => prefs ??= File.Exists(file) ? File.ReadAllLines(file).Select(l => l.Split('=', 2)).ToDictionary(p => p[0], p => p[1]) : new Dictionary<string, string>();
+    static Dictionary<string, string> all => prefs ??= File.Exists(file) ? File.ReadAllLines(file).Select(l => l.Split('=', 2)).ToDictionary(p => p[0], p => p[1]) : new();
     public static bool HasKey(string key) => all.ContainsKey(key);
-    public static string GetString(string key) => all.TryGetValue(key, out string v) && v[0] == 's' ? v.Substring(1) : "";
-    public static int GetInt(string key) => all.TryGetValue(key, out string v) && v[0] == 'i' ? int.Parse(v.Substring(1)) : 0;
-    public static void SetString(string key, string value) => all[key] = "s" + value;
-    public static void SetInt(string key, int value) => all[key] = "i" + value;
+    public static string GetString(string key) => all.GetValueOrDefault(key, "");
+    public static int GetInt(string key) => int.TryParse(GetString(key), out int v) ? v : 0;
+    public static void SetString(string key, string value) => all[key] = value;
+    public static void SetInt(string key, int value) => all[key] = value.ToString();
     public static void Save() => File.WriteAllLines(file, all.Select(p => p.Key + "=" + p.Value));
-    public static void DeleteAll() => prefs = new Dictionary<string, string>();
+    public static void DeleteAll() => prefs = new();
 }
 
 public class AudioClip : Object { }
@@ -235,13 +222,15 @@ public static class Physics {
 
 // The engine's own part: the scene's objects and the frame that drives them
 public static class Engine {
-    internal static List<GameObject> objects = new List<GameObject>();
-    internal static List<(Object obj, float time)> doomed = new List<(Object, float)>();
-    static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+    internal static List<GameObject> objects = new();
+    internal static List<(Object obj, float time)> doomed = new();
+    static HashSet<Component> started = new();
+    static HashSet<(Collider, Collider)> touching = new();
 
     public static void Clear() {
         objects.Clear();
         doomed.Clear();
+        started.Clear();
         Input.pressed.Clear();
         Input.axes.Clear();
         Networking.NetworkServer.active = false;
@@ -257,15 +246,12 @@ public static class Engine {
         Time.deltaTime = dt;
         Time.time += dt;
         List<Component> live = objects.Where(o => o.live).SelectMany(o => o.components).Where(c => c.enabled).ToList();
-        foreach (Component c in live.Where(c => !c.started)) {
-            c.started = true;
-            Send(c, "Start");
-        }
+        foreach (Component c in live.Where(started.Add)) Send(c, "Start");
         foreach (Component c in live) if (c.enabled && c.gameObject.live) Send(c, "Update");
         foreach (Rigidbody r in live.OfType<Rigidbody>()) r.transform.position += r.velocity * dt;
 
         List<SphereCollider> colliders = Physics.All();
-        HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+        HashSet<(Collider, Collider)> now = new();
         for (int i = 0; i < colliders.Count; i++) {
             for (int j = i + 1; j < colliders.Count; j++) {
                 SphereCollider a = colliders[i], b = colliders[j];
@@ -283,7 +269,7 @@ public static class Engine {
         }
         touching = now;
 
-        foreach ((Object obj, float time) d in doomed.Where(d => d.time <= Time.time + 0.0001f).ToList()) {
+        foreach (var d in doomed.Where(d => d.time <= Time.time + 0.0001f).ToList()) {
             doomed.Remove(d);
             GameObject o = (GameObject)d.obj;
             o.transform.parent?.children.Remove(o.transform);

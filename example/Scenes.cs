@@ -41,7 +41,6 @@ public static class Scenes {
         return menu;
     }
 
-    // a weapon prefab and its bullet prefab
     static GameObject Weapon(string name, GameObject hit, float fireDelay, System.Action<Bullet> kind = null) {
         GameObject o = Make("Bullet");
         o.tag = "Bullet";

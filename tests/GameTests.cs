@@ -87,17 +87,17 @@ public class GameTests {
     public void StartGameHostsAndJoinGameJoinsTheSavedServerOrLocalhost() {
         MainMenu menu = Menu();
         string Server() => NetworkServer.active + " " + menu.netManager.networkAddress + ":" + menu.netManager.networkPort;
-        menu.hostGamePort.text = "7001";
-        menu.StartGame();
-        Assert.Equal("True localhost:7001", Server());
-        menu = Menu();
         menu.joinGameIP.text = "gamehost";
         menu.joinGamePort.text = "7002";
         menu.JoinGame();
         Assert.Equal("False gamehost:7002", Server());
-        menu = Menu();
+        PlayerPrefs.DeleteAll();
+        menu.joinGameIP.text = menu.joinGamePort.text = "";
         menu.JoinGame();
         Assert.Equal("False localhost:7777", Server());
+        menu.hostGamePort.text = "7001";
+        menu.StartGame();
+        Assert.Equal("True localhost:7001", Server());
     }
 
     [Fact]
@@ -265,6 +265,7 @@ public class GameTests {
         Run(1);
         Assert.Equal(5, me.transform.position.x, 3);
         Assert.Equal(1, me.transform.forward.x);
+        Assert.Equal("Ace", me.GetComponent<Movement>().nametag.text);
         Assert.Equal(6, bot.transform.position.x);
         me.GetComponent<Movement>().SetRespawning(true);
         Run(1);

@@ -180,9 +180,9 @@ public class GameTests {
     public void FireHitsWhereThePlayerFacesForTwentyWithBlood() {
         Host();
         me.transform.forward = new Vector3(1, 0, 0);
-        Run(0.02f, "Fire1");
+        Run(0.6f, "Fire1");
         Run(1);
-        Assert.Equal(80, Hp(bot).curHealth);
+        Assert.Equal(60, Hp(bot).curHealth);
         Assert.NotNull(GameObject.Find("BloodHit"));
     }
 

@@ -19,7 +19,6 @@ Engine.Frame(0.02f);
 Show("Menu restores nickname", menu.nickname.text);
 menu.ShowJoinSettings(false);
 menu.nickname.text = "Ace";
-menu.hostGamePort.text = "7777";
 menu.hostTimeLimit.text = "1";
 menu.hostScoreLimit.text = "2";
 menu.hostStartEndDelay.text = "3";

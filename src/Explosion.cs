@@ -30,7 +30,7 @@ public class Explosion : MonoBehaviour
 			{				
 				//cast a ray to make sure nothing is blocking
 				Debug.DrawRay(transform.position, ((c.transform.position + Vector3.up) - transform.position), Color.green, 10);
-				RaycastHit[] hits = Physics.RaycastAll(transform.position, ((c.transform.position + Vector3.up) - transform.position), range);
+				RaycastHit[] hits = Physics.RaycastAll(transform.position, ((c.transform.position + Vector3.up) - transform.position), ((c.transform.position + Vector3.up) - transform.position).magnitude);
 				
 				blockChecked = true;
 				
@@ -72,7 +72,7 @@ public class Explosion : MonoBehaviour
 				if(!blockChecked)
 				{
 					//cast a ray to make sure nothing is blocking
-					RaycastHit[] hits = Physics.RaycastAll(transform.position, ((c.transform.position + Vector3.up) - transform.position), range);
+					RaycastHit[] hits = Physics.RaycastAll(transform.position, ((c.transform.position + Vector3.up) - transform.position), ((c.transform.position + Vector3.up) - transform.position).magnitude);
 					
 					foreach(RaycastHit r in hits)
 					{

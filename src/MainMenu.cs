@@ -104,30 +104,30 @@ public class MainMenu : MonoBehaviour {
         if (joinGameIP.text != string.Empty) {
             PlayerPrefs.SetString("joinIP", joinGameIP.text);
         }
-        if (joinGamePort.text != string.Empty) {
-            PlayerPrefs.SetInt("joinPort", int.Parse(joinGamePort.text));
+        if (int.TryParse(joinGamePort.text, out int joinPort)) {
+            PlayerPrefs.SetInt("joinPort", joinPort);
         }
-        if (hostGamePort.text != string.Empty) {
-            PlayerPrefs.SetInt("hostPort", int.Parse(hostGamePort.text));
+        if (int.TryParse(hostGamePort.text, out int hostPort)) {
+            PlayerPrefs.SetInt("hostPort", hostPort);
         }
-        if (hostTimeLimit.text != string.Empty) {
-            PlayerPrefs.SetInt("timeLimit", int.Parse(hostTimeLimit.text));
+        if (int.TryParse(hostTimeLimit.text, out int timeLimit)) {
+            PlayerPrefs.SetInt("timeLimit", timeLimit);
         }
-        if (hostScoreLimit.text != string.Empty) {
-            PlayerPrefs.SetInt("scoreLimit", int.Parse(hostScoreLimit.text));
+        if (int.TryParse(hostScoreLimit.text, out int scoreLimit)) {
+            PlayerPrefs.SetInt("scoreLimit", scoreLimit);
         }
-        if (hostStartEndDelay.text != string.Empty) {
-            PlayerPrefs.SetInt("startEndDelay", int.Parse(hostStartEndDelay.text));
+        if (int.TryParse(hostStartEndDelay.text, out int startEndDelay)) {
+            PlayerPrefs.SetInt("startEndDelay", startEndDelay);
         }
-        if (hostAutoStartPlayers.text != string.Empty) {
-            PlayerPrefs.SetInt("autoStartPlayers", int.Parse(hostAutoStartPlayers.text));
+        if (int.TryParse(hostAutoStartPlayers.text, out int autoStartPlayers)) {
+            PlayerPrefs.SetInt("autoStartPlayers", autoStartPlayers);
         }
     }
 
     public void StartGame() {
         SaveAllUserPrefs();
         int port = PlayerPrefs.GetInt("hostPort");
-        netManager.networkPort = port;
+        netManager.networkPort = port != 0 ? port : 7777;
         netManager.StartHost();
     }
 

@@ -7,9 +7,7 @@ public class SyncVarAttribute : Attribute { }
 public class ClientRpcAttribute : Attribute { }
 public class CommandAttribute : Attribute { }
 
-public record struct NetworkInstanceId(uint Value) {
-    public override string ToString() => Value.ToString();
-}
+public record struct NetworkInstanceId(uint Value);
 
 public class NetworkIdentity : Component {
     static uint lastId;
@@ -25,7 +23,6 @@ public class NetworkBehaviour : MonoBehaviour {
 
 public static class NetworkServer {
     public static bool active;
-    // the copy is already in this process's scene
     public static void Spawn(GameObject obj) { }
     public static void Destroy(GameObject obj) => Object.Destroy(obj);
 }
@@ -39,7 +36,6 @@ public class NetworkClient {
     public void Disconnect() => isConnected = false;
 }
 
-// StartClient keeps networkAddress and networkPort as the server to join; no socket is opened
 public class NetworkManager : MonoBehaviour {
     public int networkPort = 7777;
     public string networkAddress = "localhost";

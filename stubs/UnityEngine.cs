@@ -145,7 +145,6 @@ public static class Debug {
     public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 }
 
-// The driver presses keys and buttons for one frame and sets the axes
 public static class Input {
     public static HashSet<object> pressed = new();
     public static Dictionary<string, float> axes = new();
@@ -161,7 +160,6 @@ public static class Application {
     }
 }
 
-// Kept in PlayerPrefs.txt in the working folder, a line a key
 public static class PlayerPrefs {
     const string file = "PlayerPrefs.txt";
     static Dictionary<string, string> prefs;

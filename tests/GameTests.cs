@@ -92,9 +92,12 @@ public class GameTests {
         menu.JoinGame();
         Assert.Equal("False gamehost:7002", Server());
         PlayerPrefs.DeleteAll();
-        menu.joinGameIP.text = menu.joinGamePort.text = "";
+        menu.joinGameIP.text = "";
+        menu.joinGamePort.text = "x";
+        menu.StartGame();
+        Assert.Equal("True gamehost:7777", Server());
         menu.JoinGame();
-        Assert.Equal("False localhost:7777", Server());
+        Assert.Equal("True localhost:7777", Server());
         menu.hostGamePort.text = "7001";
         menu.StartGame();
         Assert.Equal("True localhost:7001", Server());
@@ -209,16 +212,17 @@ public class GameTests {
         Host();
         me.transform.position = new Vector3(0, 0, -17);
         bot.transform.position = new Vector3(0, 0, -25);
-        Rigidbody pushed = bot.AddComponent<Rigidbody>();
-        Health walled = Hp(Scenes.Player(false, -5, -20));
-        new GameObject("Wall").AddComponent<SphereCollider>().transform.position = new Vector3(-2.5f, 0.5f, -20);
+        Rigidbody pushed = new GameObject("Crate").AddComponent<Rigidbody>();
+        pushed.gameObject.AddComponent<SphereCollider>().transform.position = me.transform.position;
+        Health walled = Hp(Scenes.Player(false, 0, -14));
+        new GameObject("Wall").AddComponent<SphereCollider>().transform.position = new Vector3(0, 1.125f, -15.5f);
         Run(0.02f);
         UnityEngine.Object.Instantiate(Scenes.explosion, new Vector3(0, 0, -20), Quaternion.identity).GetComponent<Explosion>().SetOwner(Id(bot));
         Run(0.02f);
         Assert.Equal(-5, Hp(me).curHealth, 3);
         Assert.Equal(25, Hp(bot).curHealth, 3);
         Assert.Equal(100, walled.curHealth);
-        Assert.True(pushed.velocity.z < 0);
+        Assert.True(pushed.velocity.z > 0);
     }
 
     [Fact]

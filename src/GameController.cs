@@ -45,19 +45,19 @@ public class GameController : NetworkBehaviour {
         if (!roundStarted && !roundEnded && enoughPlayers && timeBeforeAutoStart > 0) {
             timeBeforeAutoStart -= Time.deltaTime;
             if (timeBeforeAutoStart <= 0) {
-                CallRpcStartRound();
+                RpcStartRound();
             }
         }
         if (roundStarted) {
             roundTime += Time.deltaTime;
             if (timeLimit > 0 && roundTime >= timeLimit * 60) {
-                CallRpcEndRound();
+                RpcEndRound();
             }
         }
         if (roundEnded && timeBetweenRounds > 0) {
             timeBetweenRounds -= Time.deltaTime;
             if (timeBetweenRounds <= 0) {
-                CallRpcStartRound();
+                RpcStartRound();
             }
         }
     }
@@ -84,12 +84,12 @@ public class GameController : NetworkBehaviour {
 
     public void HostEndRound() {
         if (roundStarted) {
-            CallRpcEndRound();
+            RpcEndRound();
         }
     }
 
     [ClientRpc]
-    public void CallRpcStartRound() {
+    public void RpcStartRound() {
         roundStarted = true;
         roundEnded = false;
         roundTime = 0;
@@ -98,17 +98,17 @@ public class GameController : NetworkBehaviour {
     }
 
     [ClientRpc]
-    public void CallRpcEndRound() {
+    public void RpcEndRound() {
         roundStarted = false;
         roundEnded = true;
         timeBetweenRounds = startEndDelay;
     }
 
     [ClientRpc]
-    public void CallRpcIncrementScore(NetworkInstanceId id) {
+    public void RpcIncrementScore(NetworkInstanceId id) {
         kills[id] = kills.GetValueOrDefault(id) + 1;
         if (isServer && roundStarted && scoreLimit > 0 && kills[id] >= scoreLimit) {
-            CallRpcEndRound();
+            RpcEndRound();
         }
     }
 

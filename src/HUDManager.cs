@@ -98,9 +98,9 @@ public class HUDManager : MonoBehaviour
 
     public void HostStartEndRound() {
         if (!gameController.GetRoundStarted()) {
-            gameController.CallRpcStartRound();
+            gameController.RpcStartRound();
         } else if (gameController.GetRoundStarted() && !gameController.GetRoundEnded()) {
-            gameController.CallRpcEndRound();
+            gameController.RpcEndRound();
         } else if (gameController.GetRoundEnded()) {
             
         }

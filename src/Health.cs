@@ -51,8 +51,8 @@ public class Health : NetworkBehaviour {
                 respawning = false;
                 RpcSetVisible(true);
                 GetComponent<Movement>().SetRespawning(false);
-                GetComponent<Movement>().CallRpcChangeCameraTarget(GetComponent<NetworkIdentity>().netId);
-                GetComponent<Shooting>().CallCmdPickUpPistol(GetComponent<Shooting>().currentWeapon.gameObject);
+                GetComponent<Movement>().RpcChangeCameraTarget(GetComponent<NetworkIdentity>().netId);
+                GetComponent<Shooting>().CmdPickUpPistol(GetComponent<Shooting>().currentWeapon.gameObject);
             }
         }
 	}
@@ -70,9 +70,9 @@ public class Health : NetworkBehaviour {
                 positionSet = false;
                 RpcSetVisible(false);
                 GetComponent<Movement>().SetRespawning(true);
-                GetComponent<Movement>().CallRpcChangeCameraTarget(owner);
+                GetComponent<Movement>().RpcChangeCameraTarget(owner);
                 if (owner != GetComponent<NetworkIdentity>().netId) {
-                    GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>().CallRpcIncrementScore(owner);
+                    GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>().RpcIncrementScore(owner);
                 }
                 GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>().RpcIncrementDeaths(GetComponent<NetworkIdentity>().netId);
 

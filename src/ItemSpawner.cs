@@ -46,7 +46,7 @@ public class ItemSpawner : NetworkBehaviour{
 
     void OnTriggerEnter(Collider c) {
         if (hasItem && c.tag == "Player") {
-            c.GetComponent<Shooting>().CallCmdPickUpWeapon(itemSlot.GetChild(0).gameObject, c.GetComponent<Shooting>().GetCurWpn());
+            c.GetComponent<Shooting>().CmdPickUpWeapon(itemSlot.GetChild(0).gameObject, c.GetComponent<Shooting>().GetCurWpn());
             hasItem = false;
             CmdPickUpItem();
 

@@ -13,7 +13,7 @@ public class Movement : NetworkBehaviour {
     void Start() {
         if (isLocalPlayer) {
             nickname = PlayerPrefs.GetString("nickname");
-            CallRpcChangeCameraTarget(netId);
+            RpcChangeCameraTarget(netId);
         }
     }
 
@@ -39,7 +39,7 @@ public class Movement : NetworkBehaviour {
     }
 
     [ClientRpc]
-    public void CallRpcChangeCameraTarget(NetworkInstanceId id) {
+    public void RpcChangeCameraTarget(NetworkInstanceId id) {
         if (isLocalPlayer) {
             GameObject.FindGameObjectWithTag("MainCamera").GetComponent<CameraFollow>().target = ClientScene.FindLocalObject(id).transform;
         }

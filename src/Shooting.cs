@@ -7,7 +7,7 @@ public class Shooting : NetworkBehaviour {
     private float curFireDelay;
 
     void Start() {
-        CallCmdPickUpPistol(null);
+        CmdPickUpPistol(null);
     }
 
     void Update() {
@@ -37,7 +37,7 @@ public class Shooting : NetworkBehaviour {
     }
 
     [Command]
-    public void CallCmdPickUpWeapon(GameObject item, GameObject current) {
+    public void CmdPickUpWeapon(GameObject item, GameObject current) {
         NetworkServer.Destroy(current);
         GameObject weapon = Instantiate(item);
         weapon.transform.parent = transform;
@@ -48,7 +48,7 @@ public class Shooting : NetworkBehaviour {
     }
 
     [Command]
-    public void CallCmdPickUpPistol(GameObject current) {
-        CallCmdPickUpWeapon(pistol, current);
+    public void CmdPickUpPistol(GameObject current) {
+        CmdPickUpWeapon(pistol, current);
     }
 }

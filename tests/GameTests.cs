@@ -52,7 +52,7 @@ public class GameTests {
     NetworkInstanceId Id(GameObject player) => player.GetComponent<NetworkIdentity>().netId;
     string Scores => string.Join(" ", game.GetPlayerScores().Cast<string>());
     string Holding => me.GetComponent<Shooting>().GetCurWpn().name;
-    void Give(GameObject weapon) => me.GetComponent<Shooting>().CallCmdPickUpWeapon(weapon, me.GetComponent<Shooting>().GetCurWpn());
+    void Give(GameObject weapon) => me.GetComponent<Shooting>().CmdPickUpWeapon(weapon, me.GetComponent<Shooting>().GetCurWpn());
 
     [Fact]
     public void MenuRestoresSavedPrefsAndSavesFilledFields() {
@@ -167,9 +167,9 @@ public class GameTests {
     [Fact]
     public void ScoreboardRowsShowKillsDeathsAndKd() {
         Host();
-        game.CallRpcIncrementScore(Id(me));
-        game.CallRpcIncrementScore(Id(me));
-        game.CallRpcIncrementScore(Id(bot));
+        game.RpcIncrementScore(Id(me));
+        game.RpcIncrementScore(Id(me));
+        game.RpcIncrementScore(Id(bot));
         game.RpcIncrementDeaths(Id(bot));
         game.RpcIncrementDeaths(Id(bot));
         Run(0.02f);

@@ -48,7 +48,7 @@ public class Bullet : NetworkBehaviour {
 			grenadeTimer -= Time.deltaTime;
 			if(grenadeTimer <= 0)
 			{
-				GameObject obj = (GameObject)Instantiate(bulletHitGeneric, transform.position, Quaternion.identity);
+				GameObject obj = Instantiate(bulletHitGeneric, transform.position, Quaternion.identity);
 				obj.GetComponent<Explosion>().SetOwner(owner);
 				NetworkServer.Spawn(obj);
 				Destroy(gameObject);
@@ -79,7 +79,7 @@ public class Bullet : NetworkBehaviour {
 			
 			if(isFlamer)
 			{
-				GameObject obj = (GameObject)Instantiate(bulletHitGeneric, transform.position, Quaternion.identity);
+				GameObject obj = Instantiate(bulletHitGeneric, transform.position, Quaternion.identity);
 				obj.GetComponent<Fire>().SetOwner(owner);
 				NetworkServer.Spawn(obj);
 			}
@@ -111,7 +111,7 @@ public class Bullet : NetworkBehaviour {
 			if(hitType == 1)
 			{
 				//hit a player
-				obj = (GameObject)Instantiate(bulletHitBlood, transform.position, Quaternion.LookRotation(normal));
+				obj = Instantiate(bulletHitBlood, transform.position, Quaternion.LookRotation(normal));
 				
 				obj.transform.GetChild(1).GetComponent<Projector>().orthographicSize = Random.Range(1.0f, 3.0f);
 				
@@ -119,12 +119,12 @@ public class Bullet : NetworkBehaviour {
 			}
 			else
 			{
-				obj = (GameObject)Instantiate(bulletHitGeneric, transform.position, Quaternion.LookRotation(normal));	
+				obj = Instantiate(bulletHitGeneric, transform.position, Quaternion.LookRotation(normal));	
 			}
 		}
 		else if(isMissile)
 		{
-			obj = (GameObject)Instantiate(bulletHitGeneric, transform.position, Quaternion.LookRotation(normal));
+			obj = Instantiate(bulletHitGeneric, transform.position, Quaternion.LookRotation(normal));
 			obj.GetComponent<Explosion>().SetOwner(owner);
 		}
 		

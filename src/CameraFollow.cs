@@ -18,7 +18,9 @@ public class CameraFollow : MonoBehaviour
 	{
 		if(target != null)
 		{
-			Vector2 posA = new Vector2(transform.position.x, transform.position.z);			Vector2 posB = new Vector2(target.position.x, target.position.z);						Vector2 interpolated;
+			Vector2 posA = new Vector2(transform.position.x, transform.position.z);
+			Vector2 posB = new Vector2(target.position.x, target.position.z);
+			Vector2 interpolated;
 			
 			//dont go above a certain distance
 			if(Vector2.Distance(posA, posB) > 5f)

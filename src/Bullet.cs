@@ -12,7 +12,6 @@ public class Bullet : NetworkBehaviour {
 	
 	private float grenadeTimer = 3f;
 	[SyncVar]
-	
 	private Vector3 direction;
 	[SyncVar]
 	private NetworkInstanceId owner;

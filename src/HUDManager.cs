@@ -83,7 +83,7 @@ public class HUDManager : MonoBehaviour
                         kd = float.Parse(playerScores[i, 1]) / float.Parse(playerScores[i, 2]);
                     }
                 }
-                playerStatsParent.GetChild(3).GetComponent<Text>().text = string.Empty + kd;
+                playerStatsParent.GetChild(3).GetComponent<Text>().text = kd.ToString();
             }
             for (int i = playerScores.GetLength(0); i < players.Length; i++) {
                 players[i].SetActive(false);

@@ -41,7 +41,7 @@ public class Health : NetworkBehaviour {
 
         if (curRespawnTime > 0) {
 			curRespawnTime -= Time.deltaTime;
-            if (curRespawnTime <= (0.5f) && !positionSet) {
+            if (curRespawnTime <= 0.5f && !positionSet) {
                 GameObject[] spawnPointGOs = GameObject.FindGameObjectsWithTag("Respawn");
                 RpcMovePosition(spawnPointGOs[Random.Range(0, spawnPointGOs.Length)].transform.position);
                 positionSet = true;

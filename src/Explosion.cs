@@ -24,13 +24,14 @@ public class Explosion : MonoBehaviour
 		{
 			bool hit = true;
 			bool blockChecked = false;
+			Vector3 toTarget = (c.transform.position + Vector3.up) - transform.position;
 			Health hp = c.GetComponent<Health>();
 			
 			if(hp != null)
 			{				
 				//cast a ray to make sure nothing is blocking
-				Debug.DrawRay(transform.position, ((c.transform.position + Vector3.up) - transform.position), Color.green, 10);
-				RaycastHit[] hits = Physics.RaycastAll(transform.position, ((c.transform.position + Vector3.up) - transform.position), ((c.transform.position + Vector3.up) - transform.position).magnitude);
+				Debug.DrawRay(transform.position, toTarget, Color.green, 10);
+				RaycastHit[] hits = Physics.RaycastAll(transform.position, toTarget, toTarget.magnitude);
 				
 				blockChecked = true;
 				
@@ -72,7 +73,7 @@ public class Explosion : MonoBehaviour
 				if(!blockChecked)
 				{
 					//cast a ray to make sure nothing is blocking
-					RaycastHit[] hits = Physics.RaycastAll(transform.position, ((c.transform.position + Vector3.up) - transform.position), ((c.transform.position + Vector3.up) - transform.position).magnitude);
+					RaycastHit[] hits = Physics.RaycastAll(transform.position, toTarget, toTarget.magnitude);
 					
 					foreach(RaycastHit r in hits)
 					{
